@@ -57,8 +57,8 @@ public class Dialogue
 public class Choice {
     public string choiceDescription = "Next";
     /// <summary>
-    /// Only JumpToLine is acted on by the manager. ChangeConversation only resets the waiting
-    /// state.
+    /// JumpToLine goes to lineToJumpTo. ChangeConversation plays conversationToChangeTo from its
+    /// debugInitialLine.
     /// </summary>
     public enum ChoiceTypes {JumpToLine, ChangeConversation};
     public ChoiceTypes choiceType;

@@ -103,19 +103,26 @@ public class DialogueManager : MonoBehaviour
 
     private void Start() {
         ScreenWidth = GetComponent<RectTransform>().sizeDelta.x;
+        PlayConversation(testConvo);
+    }
+
+    /// <summary>
+    /// Replaces the queue with the conversation's lines and starts at its debugInitialLine.
+    /// </summary>
+    private void PlayConversation(Conversation _conversation) {
         ClearDialogueQueue();
 
-        if (testConvo == null) {
+        if (_conversation == null) {
             return;
         }
 
-        foreach (Dialogue _dialogue in testConvo.dialogueLines) {
+        foreach (Dialogue _dialogue in _conversation.dialogueLines) {
             AddDialogue(_dialogue);
         }
 
         // A debugInitialLine of -1 is treated as "keep the current index", which is 0 after the
         // clear above.
-        StartDialogue(testConvo.debugInitialLine);
+        StartDialogue(_conversation.debugInitialLine);
     }
 
     void Update()
@@ -365,6 +372,9 @@ public class DialogueManager : MonoBehaviour
             // was just set.
             StartDialogue();
         }
+        else {
+            singleton.PlayConversation(chosenOption.conversationToChangeTo);
+        }
         singleton.state = DialogueManagerStates.normal;
     }
 
@@ -498,7 +508,7 @@ public class DialogueManager : MonoBehaviour
                 cActor.emotion,
                 cActor.pose,
                 cActor.screenPosition,
-                false
+                cActor.flipped
             );
             historyState.characterStates.Add(customState);
         }
