@@ -11,6 +11,7 @@ public class CharacterActor : MonoBehaviour
     [HideInInspector] public float screenPosition;
     public Character.Emotions emotion { get; private set; } = Character.Emotions.neutral;
     public Character.Poses pose { get; private set; } = Character.Poses.neutral;
+    public bool isShown => characterUiSprite.activeSelf;
     private float currentPosition;
     private float startingPosition;
     private const float moveSpeed = 0.7f;

@@ -362,6 +362,8 @@ public class DialogueManager : MonoBehaviour
         }
 
         Choice chosenOption = singleton.currentDialogue.choices[_choiceIndex];
+        // As in NextLine, the speaker is stopped before the line changes.
+        singleton.ActorTalkingAnimation(false);
 
         if(chosenOption.choiceType == Choice.ChoiceTypes.JumpToLine) {
             // History is saved before the index changes, so stepping back returns to the line that
@@ -506,7 +508,7 @@ public class DialogueManager : MonoBehaviour
             (
                 cActor.character,
                 cActor.emotion,
-                cActor.pose,
+                cActor.isShown ? cActor.pose : Character.Poses.disable,
                 cActor.screenPosition,
                 cActor.flipped
             );

@@ -90,12 +90,17 @@ public class JobTests
     }
 
     [Fact]
-    public void StepBack_KeepsAFlipThatTheLineDidNotSet() {
+    public void StepBack_KeepsAFlipOrHidingThatTheLineDidNotSet() {
         StartAt(1);
         Play("begin", "space", "", "", "space", "", "space", "");
         string screen = Play("b");
         Assert.Contains("text: I promised", screen);
         Assert.Contains("Ren: shown, x 0, angle -30", screen);
+
+        // Mika was hidden by line 0 and line 1 does not list her.
+        Program.Load();
+        Play("begin", "space", "space", "");
+        Assert.Contains("Mika: hidden", Play("b"));
     }
 
     [Fact]
@@ -114,6 +119,17 @@ public class JobTests
         screen = Play("2");
         Assert.Contains("text: The harbour, then.", screen);
         Assert.DoesNotContain("[1]", screen);
+
+        // In hold mode a jump to a narration line stops the speaker.
+        Program.Load();
+        StartAt(4);
+        Program.data.conversation.dialogueLines[5].choices[1].lineToJumpTo = 8;
+        Play("begin");
+        Program.manager.talkingAnimaitonMode = DialogueManager.TalkingAnimationMode.hold;
+        Assert.Contains("doubt, talking", Play("space"));
+        screen = Play("2");
+        Assert.Contains("text: And so their evening began.", screen);
+        Assert.DoesNotContain("talking", screen);
     }
 
     [Fact]
