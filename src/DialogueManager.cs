@@ -162,7 +162,7 @@ public class DialogueManager : MonoBehaviour
             return;
         }
 
-        singleton.currentDialogueQueue.Add((Dialogue)_dialogue);
+        singleton.currentDialogueQueue.Add(_dialogue);
     }
 
     public static void RemoveDialogue(Dialogue _dialogue) {
@@ -174,7 +174,7 @@ public class DialogueManager : MonoBehaviour
             return;
         }
 
-        singleton.currentDialogueQueue.Remove((Dialogue)_dialogue);
+        singleton.currentDialogueQueue.Remove(_dialogue);
     }
 
     public static void ClearDialogueQueue() {
@@ -220,7 +220,7 @@ public class DialogueManager : MonoBehaviour
         // for this line. The page indices below read it immediately.
         textboxText.text = "";
         textboxText.ForceMeshUpdate();
-        textboxText.text = singleton.currentDialogue.text;
+        textboxText.text = currentDialogue.text;
         textboxText.ForceMeshUpdate(true, true);
 
         nameText.text = "";
