@@ -22,12 +22,12 @@ public class ChoiceManager : MonoBehaviour
         
         // Reset position to 0
         singleton.transform.localPosition = Vector3.zero;
-        float spacing = 0;
+        float offset = 0;
         foreach (Choice choice in _choices) {
             GameObject buttonObject = Instantiate(singleton.choiceButtonPrefab, singleton.transform);
             // Spacing is scaled by the canvas scale because it is applied in world space.
-            buttonObject.transform.position -= Vector3.up * spacing * singleton.canvas.transform.localScale.y;
-            spacing += singleton.spacing;
+            buttonObject.transform.position -= Vector3.up * offset * singleton.canvas.transform.localScale.y;
+            offset += singleton.spacing;
             buttonObject.GetComponent<ChoiceButton>().CreateChoice(choice.choiceDescription);
         }
         singleton.transform.position += Vector3.up * singleton.spacing * singleton.canvas.transform.localScale.y * (_choices.Count - 1) / 2;

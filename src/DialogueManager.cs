@@ -90,13 +90,13 @@ public class DialogueManager : MonoBehaviour
     /// </summary>
     private void OnDialogueNewLine() {
         if (currentDialogueIndex >= 2 && currentDialogueIndex <= 86) {
-            foreach (AudioFade du in sounds) {
-                du.TurnOn();
+            foreach (AudioFade sound in sounds) {
+                sound.TurnOn();
             }
         }
         else {
-            foreach (AudioFade du in sounds) {
-                du.TurnOff();
+            foreach (AudioFade sound in sounds) {
+                sound.TurnOff();
             }
         }
     }
